@@ -5,12 +5,6 @@ using Context;
 using GameNetClient;
 using MessageHelper;
 using LitJson;
-using BS.Plugin;
-using BS.Spec;
-using BS.Mgr;
-using BS.Res;
-using quest;
-using quest.roleTaskHandler;
 using NDAssertFileUtil;
 
 namespace GameTasks

@@ -1,10 +1,9 @@
-using BS.PubStruct.Common;
 using LitJson;
 using NDAssertFileUtil;
+using NGUIWinManager;
 using System;
 using System.IO;
 using UnityEngine;
-using YYHttpClient;
 
 namespace GameTasks
 {
@@ -68,6 +67,13 @@ namespace GameTasks
             }
 
             _dlgTaskTracking = WindowManager.Instance.ShowWindow("DlgTaskTracking", null) as DlgTaskTracking;
+
+            //任务追踪界面打开后，显示之前延迟的奖励通知界面
+            if (YearLotteryProcess.DelayToShowLotteryTip)
+            {
+                YearLotteryProcess.DelayToShowLotteryTip = false;
+                OpenTaskReward();
+            }
         }
 
         public void CloseTrackingUI()
@@ -122,7 +128,7 @@ namespace GameTasks
 
         public void OpenLotteryUrl()
         {
-            MessageHelper.BroadcastMsg("BS.PubStruct.Common.OpenLotteryUrl", LotteryUrl);
+            MessageHelper.MessageHelper.BroadcastMsg("BS.PubStruct.Common.OpenLotteryUrl", LotteryUrl);
         }
 
 

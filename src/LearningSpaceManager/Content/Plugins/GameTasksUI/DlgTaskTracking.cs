@@ -104,7 +104,7 @@ namespace GameTasks
 
             _allTasks.AddRange(finishTasks);
             _allTasks.AddRange(unFinishTasks);
-            FinishListItemNum = unFinishTasks.Count;
+            FinishListItemNum = finishTasks.Count;
 
             TotalNum = allCount;
             TargetProgress = ((float)FinishListItemNum / (float)TotalNum) *100f;
