@@ -200,11 +200,17 @@ namespace NdGui
     public static class UIPackage
     {
         private static readonly Dictionary<string, XElement> Items = new Dictionary<string, XElement>();
+        private static readonly HashSet<string> Loaded = new HashSet<string>();
 
-        // the view file: ABRoot/path.xml, a <package name=""> of components
+        // the view file: ABRoot/path.xml, a <package name=""> of components, read once
         public static void AddPackage(string path)
         {
-            XElement package = XElement.Load(Path.Combine(GamePath.ABRoot, path + ".xml"));
+            string file = Path.Combine(GamePath.ABRoot, path + ".xml");
+            if (!Loaded.Add(file))
+            {
+                return;
+            }
+            XElement package = XElement.Load(file);
             foreach (XElement item in package.Elements())
             {
                 Items[GetItemURL((string)package.Attribute("name"), (string)item.Attribute("name"))] = item;
