@@ -66,7 +66,7 @@ namespace GameTasks
                 return;
             }
 
-            _dlgTaskTracking = WindowManager.Instance.ShowWindow("DlgTaskTracking", null) as DlgTaskTracking;
+            _dlgTaskTracking = WindowManager.Instance.ShowWindow(DlgTaskTracking.Name, null) as DlgTaskTracking;
 
             //任务追踪界面打开后，显示之前延迟的奖励通知界面
             if (YearLotteryProcess.DelayToShowLotteryTip)
@@ -83,7 +83,7 @@ namespace GameTasks
                 return;
             }
 
-            WindowManager.Instance.CloseWindow("DlgTaskTracking");
+            WindowManager.Instance.CloseWindow(DlgTaskTracking.Name);
             _dlgTaskTracking = null;
         }
 
@@ -106,7 +106,7 @@ namespace GameTasks
                 return;
             }
 
-            _dlgTaskReward = WindowManager.Instance.ShowWindow("DlgTaskReward", null) as DlgTaskReward;
+            _dlgTaskReward = WindowManager.Instance.ShowWindow(DlgTaskReward.Name, null) as DlgTaskReward;
 
             if (finishAll)
             {
@@ -121,7 +121,7 @@ namespace GameTasks
                 return;
             }
 
-            WindowManager.Instance.CloseWindow("DlgTaskReward");
+            WindowManager.Instance.CloseWindow(DlgTaskReward.Name);
             _dlgTaskReward = null;
         }
 
