@@ -87,7 +87,7 @@ namespace GameTasks
 
                 if (response.HttpCode == 200)
                 {
-                    if (response.lottery_ticket == 1)
+                    if (response.lottery_ticket == RewardResult_Get)
                     {
                         if (cb != null)
                         {
@@ -138,7 +138,7 @@ namespace GameTasks
                 List<int> notReceivedItems = new List<int>();
                 for (int i = 0; i < _allLotteryInfos.Count; i++)
                 {
-                    if (_allLotteryInfos[i].have_received == 0)
+                    if (_allLotteryInfos[i].have_received == RewardResult_NoGet)
                     {
                         notReceivedItems.Add(_allLotteryInfos[i].app_id);
                     }
@@ -157,7 +157,7 @@ namespace GameTasks
                                 {
                                     if(_allLotteryInfos[i].app_id == id)
                                     {
-                                        _allLotteryInfos[i].have_received = 1;
+                                        _allLotteryInfos[i].have_received = RewardResult_Get;
                                         break;
                                     }
                                 }
@@ -172,7 +172,7 @@ namespace GameTasks
                 List<int> notReceivedItems = new List<int>();
                 for (int i = 0; i < _allLotteryInfos.Count; i++)
                 {
-                    if (_allLotteryInfos[i].have_received == 1)
+                    if (_allLotteryInfos[i].have_received == RewardResult_Get)
                     {
                         receivedCount += 1;
                     }
@@ -198,7 +198,7 @@ namespace GameTasks
                             {
                                 if (_allLotteryInfos[index].app_id == id)
                                 {
-                                    _allLotteryInfos[index].have_received = 1;
+                                    _allLotteryInfos[index].have_received = RewardResult_Get;
                                     break;
                                 }
                             }
