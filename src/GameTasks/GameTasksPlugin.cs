@@ -35,7 +35,6 @@ namespace GameTasks
 
             BaseSupport = data;
             string tenantId = BaseSupport.tenantId;
-            string appId = BaseSupport.appId;
 
             //获取配置数据
             string taskInfoJson = string.Empty;

@@ -65,7 +65,7 @@ namespace GameTasks
 
         private void GoToDoTask()
         {
-            bool result = MoveToTaskPos(taskBase);
+            MoveToTaskPos(taskBase);
         }
 
         /// <summary>
