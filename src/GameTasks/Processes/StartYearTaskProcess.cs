@@ -9,7 +9,7 @@ namespace GameTasks
 {
     public class StartYearTaskProcess : ProcessBase
     {
-        private string NoviceFinishMsg = "";
+        private string FinishYearTaskMsg = "";
 
         public override void OnEnter()
         {
@@ -19,19 +19,19 @@ namespace GameTasks
             {
                 if (this.taskBase.ExtraInfo.StrParams.Count > 0)
                 {
-                    NoviceFinishMsg = this.taskBase.ExtraInfo.StrParams[0].Trim();
+                    FinishYearTaskMsg = this.taskBase.ExtraInfo.StrParams[0].Trim();
                 }
             }
 
-            if (!String.IsNullOrEmpty(NoviceFinishMsg))
+            if (!String.IsNullOrEmpty(FinishYearTaskMsg))
             {
-                MessageHelper.MessageHelper.AddListener(NoviceFinishMsg, OnFinishYearTask);
+                MessageHelper.MessageHelper.AddListener(FinishYearTaskMsg, OnFinishYearTask);
             }
         }
 
         private void OnFinishYearTask()
         {
-            MessageHelper.MessageHelper.RemoveListener(NoviceFinishMsg, OnFinishYearTask);
+            MessageHelper.MessageHelper.RemoveListener(FinishYearTaskMsg, OnFinishYearTask);
             TaskSystemFacade facade = ApplicationContext.Instance.GetBundle().GetValue<TaskSystemFacade>(GameTasksPlugin.TaskSystemFacadeName);
             if (facade != null)
             {
@@ -42,7 +42,7 @@ namespace GameTasks
         public override void OnClear()
         {
             base.OnClear();
-            MessageHelper.MessageHelper.RemoveListener(NoviceFinishMsg, OnFinishYearTask);
+            MessageHelper.MessageHelper.RemoveListener(FinishYearTaskMsg, OnFinishYearTask);
         }
 
         public void ShowTip()
