@@ -107,7 +107,7 @@ namespace GameTasks
             FinishListItemNum = finishTasks.Count;
 
             TotalNum = allCount;
-            TargetProgress = ((float)FinishListItemNum / (float)TotalNum) *100f;
+            TargetProgress = ((float)FinishListItemNum / TotalNum) *100f;
 
             list_task.numItems = _allTasks.Count;
             _finishNum.text = FinishListItemNum.ToString();
@@ -267,8 +267,7 @@ namespace GameTasks
             base.Update(time);
 
             //动画播放
-            double progress = taskProgress.value;
-            if (progress < TargetProgress)
+            if (taskProgress.value < TargetProgress)
             {
                 taskProgress.value += 1;
             }
